@@ -1,0 +1,67 @@
+using System;
+using UnityEngine;
+
+public static class HelpFuncs
+{
+	public static float getdist(float ax, float ay, float bx, float by)
+	{
+		float num = ax - bx;
+		float num2 = ay - by;
+		num = num * num + num2 * num2;
+		num = Mathf.Sqrt(num);
+		return num;
+	}
+
+	/// <summary>
+	/// Seconds are rounded up, e.g. 125 gives "2:05" and 75.3 gives "1:16".
+	/// </summary>
+	public static string formattime(float t)
+	{
+		string result = String.Empty;
+		int num = 0;
+		while (t >= 60f)
+		{
+			t -= 60f;
+			num++;
+		}
+		int num2 = Mathf.CeilToInt(t);
+		if (num2 < 10)
+		{
+			result = num.ToString() + ":0" + num2.ToString();
+		}
+		else
+		{
+			result = num.ToString() + ":" + num2.ToString();
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// One heart per life. Zero or negative gives an empty string.
+	/// </summary>
+	public static string livesdisplay(int n)
+	{
+		string result = String.Empty;
+		for (int i = 0; i < n; i++)
+		{
+			result += "♥";
+		}
+		return result;
+	}
+
+	public static void palall(int v)
+	{
+	}
+
+	public static void oprint(string s)
+	{
+	}
+
+	public static void oprint2(string s)
+	{
+	}
+
+	public static void sprint(string s)
+	{
+	}
+}
