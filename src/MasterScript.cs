@@ -369,6 +369,7 @@ public class MasterScript : MonoBehaviour {
 	}
 
 	public void AddLava(bool typeA, bool deep, float x, float y){
+		MakeAndPlace(typeA ? (deep ? lavaADeep_Prefab : lavaA_Prefab) : (deep ? lavaBDeep_Prefab : lavaB_Prefab),x,y);
 	}
 
 	void MakeAndPlace(GameObject prefab, float x, float y){
