@@ -257,9 +257,10 @@ public class GameScene
 	public string Look()
 	{
 		Vector3 c = camera.transform.position;
-		float tan = MathF.Tan(camera.fieldOfView * MathF.PI / 360f), aspect = (float)Screen.width / Screen.height;
+		// The ray through the bottom-left pixel gives the view's half width and height per unit of depth.
+		Vector3 corner = camera.ScreenPointToRay(Vector3.zero).direction;
 		var seen = UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.enabled).Select(r => (r, p: r.transform.position))
-			.Where(s => s.p.z > c.z && MathF.Abs(s.p.y - c.y) <= (s.p.z - c.z) * tan && MathF.Abs(s.p.x - c.x) <= (s.p.z - c.z) * tan * aspect);
+			.Where(s => s.p.z > c.z && MathF.Abs(s.p.y - c.y) <= (s.p.z - c.z) * -corner.y / corner.z && MathF.Abs(s.p.x - c.x) <= (s.p.z - c.z) * -corner.x / corner.z);
 		return string.Join("\n", seen.Select(s => $"{s.r.name} {s.r.sprite?.name} {F(s.p.x)},{F(s.p.y)}"));
 	}
 }
