@@ -426,22 +426,22 @@ public class Actor : MonoBehaviour
 			cam.PlayerUpdate(player);
 			// ms.level only rises, so each music change fires once. Level 5 can only be reached
 			// from level 4.
-			if (ms.level < 2 && player.y > 128f)
+			if (ms.level < 2 && player.y < -16f)
 			{
 				ms.level = 2;
 				ms.music(16);
 			}
-			if (ms.level < 3 && player.y > 256f)
+			if (ms.level < 3 && player.y < -32f)
 			{
 				ms.level = 3;
 				ms.music(16);
 			}
-			if (ms.level < 4 && player.y > 384f)
+			if (ms.level < 4 && player.y < -48f)
 			{
 				ms.level = 4;
 				ms.music(16);
 			}
-			if (ms.level == 4 && player.x > 286f)
+			if (ms.level == 4 && player.x > 35.75f)
 			{
 				ms.level = 5;
 				ms.music(17);

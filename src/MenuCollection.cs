@@ -102,7 +102,8 @@ public static class MenuCollection{
                 for(int i = 0; i < menuObjects.Count; i++){
                     RaycastHit hit = new RaycastHit();
                     if(menuObjects[i].isSelectable
-                    && menuObjects[i].mouseCollision.Raycast(vrRays[z],out hit,9999)){
+                    && menuObjects[i].mouseCollision.Raycast(vrRays[z],out hit,9999)
+                    && menuObjects[i].parentMenu == menuName){
                         s_i = i;
                         // vrSelections is read at the same index as vrRays, so it needs at least
                         // as many entries.
@@ -195,12 +196,14 @@ public static class MenuCollection{
     }
 
     /// <summary>
-    /// The i-- rechecks the element that shifted into slot i after a removal.
+    /// The i-- rechecks the element that shifted into slot i after a removal. selectedIndex moves
+    /// with the items after it, and back from the end if the last item goes.
     /// </summary>
     static void ClearNullItems(){
         for(int i = 0; i < menuObjects.Count; i++){
             if(menuObjects[i] == null){
                 menuObjects.RemoveAt(i);
+                if(i < selectedIndex || (selectedIndex > 0 && selectedIndex == menuObjects.Count)){selectedIndex--;}
                 i--;
             }
         }

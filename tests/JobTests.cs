@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -42,6 +43,9 @@ public class JobTests
 		Vector3 eye = s.camera.transform.position;
 		MenuCollection.vrRays.Add(new Ray(eye, s.menus["Quit"].transform.position - eye));
 		MenuCollection.vrSelections.Add(true);
+		// A ray on the closed pause menu's item selects nothing.
+		MenuCollection.vrRays.Add(new Ray(eye, s.menus["Resume"].transform.position - eye));
+		MenuCollection.vrSelections.Add(true);
 		s.Run("wait 1");
 		Assert.True(s.quit);
 	}
@@ -83,11 +87,30 @@ public class JobTests
 		s.Run("wait 60");
 		Assert.Equal((-24f, -24f), (s.cam.camytarget, s.cam.camy));
 		Assert.Equal(-30.5f, p.y, 0.011f);
+		Assert.Equal(2, s.ms.level);
 		Assert.Equal(("Background1", "band1"), (s.cam.bgObjHolders.Single(b => b.activeSelf).name, s.levelMusic.GetComponent<AudioSource>().clip.name));
 		s.Run("Right 100");
 		Assert.InRange(s.camera.transform.position.x - p.x - s.cam.camoff, -1.5f, 1.5f);
 		s.Run("Left 200");
 		Assert.Equal(0.5f, p.x, 0.02f);
+	}
+
+	[Fact]
+	public void LevelRisesAtEachScreenOfDepthAndThenTowardTheBoss()
+	{
+		GameScene s = Play.Game("3,13,1", 52);
+		var levels = new List<int>();
+		for (int i = 0; i < 300; i++)
+		{
+			s.Frames(1);
+			if (!levels.Contains(s.ms.level))
+			{
+				levels.Add(s.ms.level);
+			}
+		}
+		Assert.Equal(new[] { 1, 2, 3, 4 }, levels);
+		s.Run("Right 300");
+		Assert.Equal(5, s.ms.level);
 	}
 
 	[Fact]

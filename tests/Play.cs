@@ -12,11 +12,11 @@ using Xunit;
 static class Play
 {
 	/// <summary>
-	/// cells: "x,row,cell ..." on an empty map of 30 columns, whose last two rows are solid floor.
+	/// cells: "x,row,cell ..." on an empty map of 40 columns, whose last two rows are solid floor.
 	/// </summary>
 	public static GameScene Start(string cells, int rows = 16)
 	{
-		var grid = Enumerable.Range(0, rows).Select(r => Enumerable.Repeat(r >= rows - 2 ? "64#" : "0", 30).ToArray()).ToArray();
+		var grid = Enumerable.Range(0, rows).Select(r => Enumerable.Repeat(r >= rows - 2 ? "64#" : "0", 40).ToArray()).ToArray();
 		foreach (string[] c in cells.Split(' ').Select(c => c.Split(',')))
 		{
 			grid[int.Parse(c[1])][int.Parse(c[0])] = c[2];

@@ -63,5 +63,14 @@ public class RuleTests
 		Assert.DoesNotContain(MenuCollection.menuObjects, m => m == null);
 		s.Run("Down");
 		Assert.Equal("New Game", Play.Selected());
+
+		// Removing an item before the selected one keeps the selection on it.
+		s = Play.Start("2,13,1");
+		s.Run("Down 1");
+		s.Run("Down 1");
+		s.Run("Submit");
+		Object.Destroy(s.menus["Controls"].gameObject);
+		s.Run("Cancel");
+		Assert.Equal(("Title", false), (MenuCollection.menuName, CreditsScript.showCredits));
 	}
 }
