@@ -52,7 +52,7 @@ public class CamScript : MonoBehaviour
 		    float dist = 0f;
 		    if (p.Raycast(ray, out dist))
 		    {
-			    var hitpoint = transform.position + ray.direction * dist;
+			    var hitpoint = ray.origin + ray.direction * dist;
 			    camDisplayHalfWidth = transform.position.x - hitpoint.x;
 		    }
 	    }

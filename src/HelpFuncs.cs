@@ -19,7 +19,7 @@ public static class HelpFuncs
 	{
 		string result = String.Empty;
 		int num = 0;
-		while (t >= 60f)
+		while (Mathf.CeilToInt(t) >= 60)
 		{
 			t -= 60f;
 			num++;
