@@ -5,11 +5,9 @@ public static class HelpFuncs
 {
 	public static float getdist(float ax, float ay, float bx, float by)
 	{
-		float num = ax - bx;
-		float num2 = ay - by;
-		num = num * num + num2 * num2;
-		num = Mathf.Sqrt(num);
-		return num;
+		float dx = ax - bx;
+		float dy = ay - by;
+		return Mathf.Sqrt(dx * dx + dy * dy);
 	}
 
 	/// <summary>
@@ -18,20 +16,20 @@ public static class HelpFuncs
 	public static string formattime(float t)
 	{
 		string result = String.Empty;
-		int num = 0;
+		int minutes = 0;
 		while (Mathf.CeilToInt(t) >= 60)
 		{
 			t -= 60f;
-			num++;
+			minutes++;
 		}
-		int num2 = Mathf.CeilToInt(t);
-		if (num2 < 10)
+		int seconds = Mathf.CeilToInt(t);
+		if (seconds < 10)
 		{
-			result = num.ToString() + ":0" + num2.ToString();
+			result = minutes.ToString() + ":0" + seconds.ToString();
 		}
 		else
 		{
-			result = num.ToString() + ":" + num2.ToString();
+			result = minutes.ToString() + ":" + seconds.ToString();
 		}
 		return result;
 	}
