@@ -400,8 +400,8 @@ public class Actor : MonoBehaviour
 				}
 				if (actor.typ == "spiker" || actor.typ == "spikertop")
 				{
-					int num = actor.anim[actor.frame];
-					if ((num == 35 || num == 36) && player.x < actor.x + 0.6875f && player.x > actor.x - 0.6875f && player.y < actor.y + 0.3f && player.y > actor.y - 0.3f)
+					int spriteid = actor.anim[actor.frame];
+					if ((spriteid == 35 || spriteid == 36) && player.x < actor.x + 0.6875f && player.x > actor.x - 0.6875f && player.y < actor.y + 0.3f && player.y > actor.y - 0.3f)
 					{
 						ms.Die();
 					}
@@ -456,18 +456,18 @@ public class Actor : MonoBehaviour
 		// clamped, reverses and mirrors its Animator, because it is drawn by that Animator rather
 		// than by sr.
 		PumpCollision.getlimits(skel);
-		bool flag = false;
+		bool atlimit = false;
 		if (skel.x < skel.minposx)
 		{
-			flag = true;
+			atlimit = true;
 			skel.x = skel.minposx;
 		}
 		if (skel.x > skel.maxposx)
 		{
-			flag = true;
+			atlimit = true;
 			skel.x = skel.maxposx;
 		}
-		if (flag)
+		if (atlimit)
 		{
 			skel.move *= -1f;
 			skel.flipped = !skel.flipped;
@@ -488,18 +488,18 @@ public class Actor : MonoBehaviour
 	{
 		blob.x += blob.move * 0.125f;
 		PumpCollision.getlimits(blob);
-		bool flag = false;
+		bool atlimit = false;
 		if (blob.x < blob.minposx)
 		{
-			flag = true;
+			atlimit = true;
 			blob.x = blob.minposx;
 		}
 		if (blob.x > blob.maxposx)
 		{
-			flag = true;
+			atlimit = true;
 			blob.x = blob.maxposx;
 		}
-		if (flag)
+		if (atlimit)
 		{
 			blob.move *= -1f;
 			blob.flipped = !blob.flipped;
@@ -511,18 +511,18 @@ public class Actor : MonoBehaviour
 		ghost.customDrawing = true;
 		ghost.y += ghost.move * 0.125f;
 		PumpCollision.getlimits(ghost);
-		bool flag = false;
+		bool atlimit = false;
 		if (ghost.y < ghost.minposy)
 		{
-			flag = true;
+			atlimit = true;
 			ghost.y = ghost.minposy;
 		}
 		if (ghost.y > ghost.maxposy)
 		{
-			flag = true;
+			atlimit = true;
 			ghost.y = ghost.maxposy;
 		}
-		if (flag)
+		if (atlimit)
 		{
 			ghost.move *= -1f;
 		}
@@ -605,16 +605,16 @@ public class Actor : MonoBehaviour
 
 	private void keyupdate(Actor key, CamScript cam)
 	{
-		float num = key.startx;
-		float num2 = key.starty;
+		float basex = key.startx;
+		float basey = key.starty;
 		// Once collected, xa/ya ease 10% of the way to the target per update, and the bob is added
 		// on top.
 		if (key.collected || key.used)
 		{
 			key.xa = Mathf.Lerp(key.xa, key.target.x, 0.1f);
 			key.ya = Mathf.Lerp(key.ya, key.target.y, 0.1f);
-			num = key.xa;
-			num2 = key.ya;
+			basex = key.xa;
+			basey = key.ya;
 		}
 		if (key.collected && !key.used)
 		{
@@ -631,8 +631,8 @@ public class Actor : MonoBehaviour
 			}
 		}
 		
-		key.x = num + Mathf.Sin(Time.time * 2f) * 4f * 0.125f;
-		key.y = num2 + Mathf.Cos(Time.time * 2f * 4f) * 3f * 0.125f;
+		key.x = basex + Mathf.Sin(Time.time * 2f) * 4f * 0.125f;
+		key.y = basey + Mathf.Cos(Time.time * 2f * 4f) * 3f * 0.125f;
 	}
 
 	private void finishupdate(Actor crown)
@@ -748,7 +748,7 @@ public class Actor : MonoBehaviour
 		for (int i = 0; i < 8; i++)
 		{
 			// Eight shells fan out at 0.5-unit spacing from the boss.
-			ms.addparticle("pewshell", ms.boss.x + (float)i * 4f * 0.125f, ms.boss.y + 0.5f);
+			ms.addparticle("pewshell", ms.boss.x + i * 4f * 0.125f, ms.boss.y + 0.5f);
 		}
 		if (ms.boss.stage == 1)
 		{
