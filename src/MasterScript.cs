@@ -512,25 +512,24 @@ public class MasterScript : MonoBehaviour {
 			newa.anim = spewanim;
 			newa.fy = rnd()-0.5f;
 			newa.flipped = true;
-			float err = rnd()*6f-3f;
+			float erx = rnd()*6f-3f;
 			float ery = rnd()*6f-3f;
-			err *= 1f/8f;
+			erx *= 1f/8f;
 			ery *= 1f/8f;
 			// The aim point gets a random error of up to ±3/8 of a tile per axis and is measured
 			// from the boss mouth offset (0.75, -1.4). The direction is normalised and scaled to a
 			// speed of 2 to 3; fy is negated because positive fy moves the particle down.
-			float __x = spewaimx+err-(boss.x+0.75f);
-			float __y = spewaimy+ery-(boss.y-1.4f);
-			Vector2 vec = new Vector2(__x,__y);
-			float mag = vec.magnitude;
+			float dirx = spewaimx+erx-(boss.x+0.75f);
+			float diry = spewaimy+ery-(boss.y-1.4f);
+			float mag = new Vector2(dirx,diry).magnitude;
 			// Skips the divide when the aim lands exactly on the mouth, which would otherwise give
 			// NaN.
 			if(mag != 0f){
-				__x /= mag;
-				__y /= mag;
+				dirx /= mag;
+				diry /= mag;
 			}
-			newa.fx = __x*(2f+rnd());
-			newa.fy = __y*(2f+rnd());
+			newa.fx = dirx*(2f+rnd());
+			newa.fy = diry*(2f+rnd());
 			newa.fy *= -1f;
 		}
 		newa.fx *= 0.5f;
