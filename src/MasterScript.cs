@@ -695,7 +695,6 @@ public class MasterScript : MonoBehaviour {
 				// exists.
 				boss = a;
 			}
-			actors[i] = a;
 		}
 	}
 
@@ -735,9 +734,7 @@ public class MasterScript : MonoBehaviour {
 				// respawns at the checkpoint.
 				if(lives < 0 || gametime <= 0){
 					if(screen != "gameover"){
-						if(screen != "gameover"){
-							music(18);
-						}
+						music(18);
 						screen = "gameover";
 					}
 				} else {
